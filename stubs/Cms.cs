@@ -17,30 +17,15 @@ namespace EPiServer.Core
         string Language { get; }
     }
 
-    public record ContentReference
+    public record ContentReference(int ID)
     {
-        private readonly int id;
-
-        public ContentReference(int id)
-        {
-            this.id = id;
-        }
-
         public override string ToString()
         {
-            return id.ToString();
+            return ID.ToString();
         }
     }
 
-    public class LanguageSelector
-    {
-        public LanguageSelector(string language)
-        {
-            Language = language;
-        }
-
-        public string Language { get; }
-    }
+    public record LanguageSelector(string Language);
 }
 
 namespace EPiServer.Find.Cms
