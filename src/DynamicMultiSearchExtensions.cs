@@ -30,9 +30,9 @@ namespace WelviRa.DynamicMultiSearch
         public static DynamicSearchResult<T> GetResultSet<T>(this IEnumerable<SearchResults<object>> result, int index)
         {
             //get result set
-            var searchResults = (SearchResults<object>)result.Skip(index).First();
+            var searchResults = result.Skip(index).First();
 
-            IEnumerable<T> finalResults;
+            DynamicSearchResult<T> finalResults;
             if (typeof(IContent).IsAssignableFrom(typeof(T)))
             {
                 // Extract all items with references.
@@ -84,8 +84,7 @@ namespace WelviRa.DynamicMultiSearch
                 finalResults = new DynamicSearchResult<T>(searchResults, items);
             }
 
-            // Both branches assign a DynamicSearchResult<T>, so this cast always succeeds.
-            return (DynamicSearchResult<T>)finalResults;
+            return finalResults;
 
             
         }
