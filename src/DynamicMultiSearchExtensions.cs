@@ -80,8 +80,7 @@ namespace WelviRa.DynamicMultiSearch
             {
                 // Cast is lazy, so a hit that is not a T throws only when the items are
                 // enumerated.
-                IEnumerable<T> items = searchResults.Cast<T>();
-                finalResults = new DynamicSearchResult<T>(searchResults, items);
+                finalResults = new DynamicSearchResult<T>(searchResults, searchResults.Cast<T>());
             }
 
             return finalResults;
